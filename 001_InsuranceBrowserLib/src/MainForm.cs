@@ -932,7 +932,8 @@ namespace InsuranceBrowserLib
                     PolicyNo = policyNo,
                     InsuranceType = insuranceType,
                     PrintNo = printNo,
-                    Successful = successful
+                    Successful = successful,
+                    DateTime = dateTime
                 };
 
                 // The list is null when nothing was loaded at startup.
@@ -943,6 +944,7 @@ namespace InsuranceBrowserLib
 
                 var box = new PolicyBox() { Name=id , PolicyRecord=record };
                 panel.Controls.Add(box);
+                policyRecordUtil.Save(PolicyRecordList);
             }
         }
     }

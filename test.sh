@@ -1,0 +1,20 @@
+#!/usr/bin/env bash
+# Builds every project, then runs all tests under Mono in Xvfb; the last line is "N passed, N failed".
+set -u
+cd "$(dirname "$0")"
+dotnet build InsuranceBrowser.sln -nologo -v q -clp:ErrorsOnly || exit 1
+
+# The tests keep their files (defaults, caches, records) in a folder of their own.
+export XDG_CONFIG_HOME=$(mktemp -d)
+export MONO_IOMAP=all
+runner=${NUGET_PACKAGES:-$HOME/.nuget/packages}/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe
+log=$XDG_CONFIG_HOME/xunit.log
+xvfb-run -a -s "-screen 0 1280x1024x24" mono "$runner" tests/InsuranceBrowser.Tests/bin/Debug/net48/InsuranceBrowser.Tests.dll -noshadow 2>&1 | tee "$log"
+
+read total errors failed skipped < <(grep -o 'Total: [0-9]*, Errors: [0-9]*, Failed: [0-9]*, Skipped: [0-9]*' "$log" | tr -dc '0-9 \n' | tail -1)
+if [ -z "${total:-}" ]; then
+    echo "0 passed, 1 failed"
+    exit 1
+fi
+echo "$((total - errors - failed - skipped)) passed, $((errors + failed)) failed"
+[ "$((errors + failed))" -eq 0 ]
