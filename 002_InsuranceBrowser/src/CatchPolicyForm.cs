@@ -460,7 +460,7 @@ namespace InsuranceBrowser {
                     }
                     if (data == null) {
                         stateCell.Text = "失败";
-                        stateCell.Data = "数据获取为空:" + err;
+                        stateCell.Data = SaveErrorInfo("数据获取为空:" + err);
                         HideLayer();
                         return;
                     }
@@ -488,8 +488,7 @@ namespace InsuranceBrowser {
                                 MessageBox.Show(this, rsp.message, "上传成功");
                             }));
                             // On success, Data holds the path of an earlier error report, so that
-                            // file is deleted and the reference cleared. Any other Data value
-                            // would be passed to File.Delete as a path.
+                            // file is deleted and the reference cleared.
                             if (stateCell.Data != null) {
                                 File.Delete(stateCell.Data.ToString());
                             }
@@ -527,8 +526,7 @@ namespace InsuranceBrowser {
                 thread.Start();
                 return;
             } else if (e.Column == 8) {
-                // A fetch failure stores the message itself in Data, not a file path.
-                // ReadErrorInfo then finds no such file and shows an empty message.
+                // Data holds the path of the failure's report, which is shown here.
                 object obj = table.TableModel.Rows[e.Row].Cells[8].Data;
                 if (obj != null) {
                     string path = obj as string;
@@ -704,8 +702,8 @@ namespace InsuranceBrowser {
             if (data == null || data2 == null) {
                 stateCell1.Text = "失败";
                 stateCell2.Text = "失败";
-                stateCell1.Data = "获取数据为空" + err;
-                stateCell2.Data = "获取数据为空" + err;
+                stateCell1.Data = SaveErrorInfo("获取数据为空" + err);
+                stateCell2.Data = SaveErrorInfo("获取数据为空" + err);
                 return;
             }
             String json = JsonConvert.SerializeObject(extinfo);
@@ -812,12 +810,18 @@ namespace InsuranceBrowser {
             lbProgress.Visible = true;
             Thread thread = new Thread(delegate() {
                 int index = 0;
+                int total = 0;
+                foreach (Row row in table.TableModel.Rows) {
+                    if (row.Cells[1].Checked) {
+                        total++;
+                    }
+                }
                 foreach (Row row in table.TableModel.Rows) {
                     if (row.Cells[1].Checked) {
                         this.Invoke(new Action(delegate() {
-                            // The counter counts checked rows, but the total shown is every row.
-                            // For example, three checked out of ten reads "进度: 3/10" at the end.
-                            lbProgress.Text = "进度: " + ++index + "/" + table.TableModel.Rows.Count;
+                            // The counter and the total both count checked rows. For example, three
+                            // checked out of ten reads "进度: 3/3" at the end.
+                            lbProgress.Text = "进度: " + ++index + "/" + total;
                         }));
                         // Cells[0].Data is the 1-based row number. Row 8 gives 8×21 = 168 px, and
                         // once that passes plHeight the bar scrolls to 7.
@@ -838,7 +842,7 @@ namespace InsuranceBrowser {
                         if (data == null) {
                             stateCell.Text = "失败";
                             stateCell.ForeColor = Color.Red;
-                            stateCell.Data = "获取数据为空:" + err;
+                            stateCell.Data = SaveErrorInfo("获取数据为空:" + err);
                             continue;
                         }
                         extinfo.insuranceType = data.InsuranceType;
@@ -963,7 +967,7 @@ namespace InsuranceBrowser {
                 string policyNo = icRow.GetCell(0).ToString();
                 list1.Add(policyNo);
                 this.table.TableModel.Rows.Add(new Row( new Cell[] {
-                    new Cell(i){Tag = i-1},
+                    new Cell(list1.Count){Tag = list1.Count-1},
                     new Cell(null,false),
                     new Cell(policyNo),
                     new Cell(""),

@@ -21,13 +21,26 @@ namespace InsuranceBrowser.Tests
         public static List<string> Answer(DialogResult result, Action action)
         {
             var seen = new List<string>();
+            var answered = new HashSet<Form>();
             var timer = new Timer() { Interval = 50 };
             timer.Tick += (s, e) =>
             {
-                foreach (var form in Application.OpenForms.Cast<Form>().Where(f => f.Modal && f.DialogResult == DialogResult.None).ToList())
+                // A window of another thread (a worker's message box) is answered on its thread.
+                foreach (var form in Application.OpenForms.Cast<Form>().Where(f => f.Modal && answered.Add(f)).ToList())
                 {
                     seen.Add(form.Text + ": " + MessageText(form));
-                    form.DialogResult = result;
+                    form.BeginInvoke(new Action(() =>
+                    {
+                        // A dialog's own OK button (a file dialog's Open) does what the user's click does.
+                        if (result == DialogResult.OK && form.AcceptButton != null && !(form.GetType().Name == "MessageBoxForm"))
+                        {
+                            form.AcceptButton.PerformClick();
+                        }
+                        else
+                        {
+                            form.DialogResult = result;
+                        }
+                    }));
                 }
             };
             timer.Start();
@@ -47,6 +60,11 @@ namespace InsuranceBrowser.Tests
         /// </summary>
         private static string MessageText(Form form)
         {
+            var box = form as InsuranceHelper.MsgBox;
+            if (box != null)
+            {
+                return box.Msg;
+            }
             var field = form.GetType().GetFields(BindingFlags.Instance | BindingFlags.NonPublic).FirstOrDefault(f => f.Name == "msgbox_text");
             return field == null ? "" : (string)field.GetValue(form);
         }
@@ -62,6 +80,41 @@ namespace InsuranceBrowser.Tests
         public static void Click(object owner, string handler)
         {
             owner.GetType().GetMethod(handler, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(owner, new object[] { owner, EventArgs.Empty });
+        }
+
+        public static void ClickLink(LinkLabel link)
+        {
+            typeof(LinkLabel).GetMethod("OnLinkClicked", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(link, new object[] { new LinkLabelLinkClickedEventArgs(link.Links[0]) });
+        }
+
+        /// <summary>
+        /// Lets the form's workers run (their Invoke calls need this thread) until the condition
+        /// holds, answering their message boxes with OK.
+        /// </summary>
+        public static List<string> PumpUntil(Func<bool> done)
+        {
+            var until = DateTime.Now.AddSeconds(30);
+            return Answer(DialogResult.OK, () =>
+            {
+                while (!done() && DateTime.Now < until)
+                {
+                    Application.DoEvents();
+                    System.Threading.Thread.Sleep(10);
+                }
+            });
+        }
+
+        /// <summary>
+        /// A left click in the middle of a visible cell of the table.
+        /// </summary>
+        public static void ClickCell(XPTable.Models.Table table, int row, int column)
+        {
+            var x = table.ColumnModel.Columns.Cast<XPTable.Models.Column>().Take(column).Sum(c => c.Width) + 5;
+            var y = table.HeaderHeight + (row - table.vScrollBar.Value) * table.TableModel.RowHeight + table.TableModel.RowHeight / 2;
+            foreach (var name in new[] { "OnMouseDown", "OnMouseUp" })
+            {
+                typeof(XPTable.Models.Table).GetMethod(name, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(table, new object[] { new MouseEventArgs(MouseButtons.Left, 1, x, y, 0) });
+            }
         }
 
         public static object Call(object owner, string method, params object[] args)
