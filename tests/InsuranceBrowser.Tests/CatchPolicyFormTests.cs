@@ -66,6 +66,7 @@ namespace InsuranceBrowser.Tests
             appForm = new InsuranceAppForm();
             mainForm = new MainForm(appForm, ref manInfo, ref insCompInfo, ref customize, ref comps);
             mainForm.Show();
+            Ui.Settle();
             mainForm.AddTableForm(appForm);
         }
 

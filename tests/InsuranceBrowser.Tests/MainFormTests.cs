@@ -102,6 +102,7 @@ namespace InsuranceBrowser.Tests
             using (var form = new MainForm(new ZFormChild()))
             {
                 form.Show();
+                Ui.Settle();
                 var button = Ui.Field<ToolStripButton>(form, "btnSubmitAll");
                 form.checkData();
                 Assert.False(button.Available);
@@ -125,6 +126,7 @@ namespace InsuranceBrowser.Tests
             using (var form = new MainForm(new ZFormChild()))
             {
                 form.Show();
+                Ui.Settle();
                 form.WindowState = FormWindowState.Normal;
                 var strip = Ui.Field<ToolStrip>(form, "toolStrip");
                 var split = Ui.Field<ToolStripLabel>(form, "lbSplit");

@@ -15,24 +15,42 @@ namespace InsuranceBrowser.Tests
     internal static class Ui
     {
         /// <summary>
+        /// How many modal windows have been answered so far.
+        /// </summary>
+        public static int Answered { get; private set; }
+
+        /// <summary>
         /// Runs the action; each modal window it opens is answered with the result, and the
         /// window's caption and message text are returned.
         /// </summary>
         public static List<string> Answer(DialogResult result, Action action)
+        {
+            return Answer(form => result, action);
+        }
+
+        /// <summary>
+        /// Runs the action; each modal window it opens is handed to respond (on the window's own
+        /// thread), which may fill it in and gives the answer.
+        /// </summary>
+        public static List<string> Answer(Func<Form, DialogResult> respond, Action action)
         {
             var seen = new List<string>();
             var answered = new HashSet<Form>();
             var timer = new Timer() { Interval = 50 };
             timer.Tick += (s, e) =>
             {
-                // A window of another thread (a worker's message box) is answered on its thread.
                 foreach (var form in Application.OpenForms.Cast<Form>().Where(f => f.Modal && answered.Add(f)).ToList())
                 {
-                    seen.Add(form.Text + ": " + MessageText(form));
+                    lock (seen)
+                    {
+                        seen.Add(form.Text + ": " + MessageText(form));
+                        Answered++;
+                    }
                     form.BeginInvoke(new Action(() =>
                     {
+                        var result = respond(form);
                         // A dialog's own OK button (a file dialog's Open) does what the user's click does.
-                        if (result == DialogResult.OK && form.AcceptButton != null && !(form.GetType().Name == "MessageBoxForm"))
+                        if (result == DialogResult.OK && form.AcceptButton != null && form.GetType().Name != "MessageBoxForm")
                         {
                             form.AcceptButton.PerformClick();
                         }
@@ -93,15 +111,30 @@ namespace InsuranceBrowser.Tests
         /// </summary>
         public static List<string> PumpUntil(Func<bool> done)
         {
+            return Answer(DialogResult.OK, () => Pump(done));
+        }
+
+        /// <summary>
+        /// Processes this thread's messages until the condition holds (30 s at most).
+        /// </summary>
+        public static void Pump(Func<bool> done)
+        {
             var until = DateTime.Now.AddSeconds(30);
-            return Answer(DialogResult.OK, () =>
+            while (!done() && DateTime.Now < until)
             {
-                while (!done() && DateTime.Now < until)
-                {
-                    Application.DoEvents();
-                    System.Threading.Thread.Sleep(10);
-                }
-            });
+                Application.DoEvents();
+                System.Threading.Thread.Sleep(10);
+            }
+        }
+
+        /// <summary>
+        /// Lets a shown MainForm's delayed start (a 500 ms timer) run now, so that it does not
+        /// fire later, during another test.
+        /// </summary>
+        public static void Settle()
+        {
+            var until = DateTime.Now.AddMilliseconds(700);
+            Pump(() => DateTime.Now > until);
         }
 
         /// <summary>

@@ -1,5 +1,4 @@
 using System;
-using System.Configuration;
 using System.Diagnostics;
 using System.IO;
 using System.Net;
@@ -8,7 +7,7 @@ using System.Windows.Forms;
 namespace InsuranceHelper.Util
 {
     /// <summary>
-    /// 用平台下发的配置文件 (.ppx) 启动和关闭 Proxifier. 程序路径取自配置 ProxifierPath
+    /// 用平台下发的配置文件 (.ppx) 启动和关闭 Proxifier. 程序路径取自配置 ProxifierPath (相对路径以程序目录为准)
     /// </summary>
     public class ProxifierConfig
     {
@@ -29,15 +28,16 @@ namespace InsuranceHelper.Util
             {
                 if (profilePath == null)
                 {
-                    var path = Path.Combine(Path.GetTempPath(), Path.GetFileName(new Uri(ppxUrl).LocalPath));
+                    var profile = Path.Combine(Path.GetTempPath(), Path.GetFileName(new Uri(ppxUrl).LocalPath));
                     using (var client = new WebClient())
                     {
                         client.Proxy = new WebProxy();
-                        client.DownloadFile(ppxUrl, path);
+                        client.DownloadFile(ppxUrl, profile);
                     }
-                    profilePath = path;
+                    profilePath = profile;
                 }
-                Process.Start(new ProcessStartInfo(ConfigurationManager.AppSettings["ProxifierPath"], "\"" + profilePath + "\" silent-load") { UseShellExecute = false });
+                var path = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, AppSettings.Get("ProxifierPath"));
+                Process.Start(new ProcessStartInfo(path, "\"" + profilePath + "\" silent-load") { UseShellExecute = false });
             }
             catch (Exception ex)
             {
