@@ -48,7 +48,20 @@ namespace InsuranceBrowser.Tests
                     }
                     form.BeginInvoke(new Action(() =>
                     {
-                        var result = respond(form);
+                        DialogResult result;
+                        try
+                        {
+                            result = respond(form);
+                        }
+                        catch (Exception ex)
+                        {
+                            // A failed answer closes the window, so the test fails instead of waiting.
+                            lock (seen)
+                            {
+                                seen.Add("respond failed: " + ex.Message);
+                            }
+                            result = DialogResult.Cancel;
+                        }
                         // A dialog's own OK button (a file dialog's Open) does what the user's click does.
                         if (result == DialogResult.OK && form.AcceptButton != null && form.GetType().Name != "MessageBoxForm")
                         {
@@ -115,13 +128,14 @@ namespace InsuranceBrowser.Tests
         }
 
         /// <summary>
-        /// Processes this thread's messages until the condition holds (30 s at most).
+        /// Processes this thread's messages until the condition holds; fails after 30 s.
         /// </summary>
         public static void Pump(Func<bool> done)
         {
             var until = DateTime.Now.AddSeconds(30);
-            while (!done() && DateTime.Now < until)
+            while (!done())
             {
+                Xunit.Assert.True(DateTime.Now < until, "timed out");
                 Application.DoEvents();
                 System.Threading.Thread.Sleep(10);
             }
