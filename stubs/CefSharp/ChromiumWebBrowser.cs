@@ -61,13 +61,8 @@ namespace CefSharp.WinForms
                 HookInput(control);
             }
             // Work for the view is posted to the thread that made the browser. Like CEF, which creates
-            // its browser once the UI runs, the first load starts when that thread next pumps messages,
-            // so handlers and events set after this constructor see it.
+            // its browser with the control's window, the first load starts once the handle exists.
             uiContext = SynchronizationContext.Current as WindowsFormsSynchronizationContext ?? new WindowsFormsSynchronizationContext();
-            if (!string.IsNullOrEmpty(address))
-            {
-                uiContext.Post(state => StartLoad(address, true, false), null);
-            }
         }
 
         public event EventHandler<LoadingStateChangedEventArgs> LoadingStateChanged;
@@ -108,7 +103,14 @@ namespace CefSharp.WinForms
             if (!created)
             {
                 created = true;
-                BeginInvoke(new Action(() => Task.Run(() => LifeSpanHandler?.OnAfterCreated(this, host))));
+                BeginInvoke(new Action(() =>
+                {
+                    if (!string.IsNullOrEmpty(Address) && navigation == 0)
+                    {
+                        StartLoad(Address, true, false);
+                    }
+                    Task.Run(() => LifeSpanHandler?.OnAfterCreated(this, host));
+                }));
             }
         }
 
