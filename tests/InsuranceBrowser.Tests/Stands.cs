@@ -20,11 +20,16 @@ namespace InsuranceBrowser.Tests
         private readonly List<Process> processes = new List<Process>();
         private readonly List<string> output = new List<string>();
 
+        /// <summary>
+        /// Where the platform stores the uploads it accepts, a file each.
+        /// </summary>
+        public readonly string Store = Path.Combine(Path.GetTempPath(), "PlatformStore" + Guid.NewGuid().ToString("N"));
+
         public Stands()
         {
-            start("InsuranceClient", 18730);
-            start("PlatformServer", 33380);
-            start("InsurerServer", 8091);
+            start("InsuranceClient", 18730, "");
+            start("PlatformServer", 33380, "\"\" " + Store);
+            start("InsurerServer", 8091, "");
         }
 
         private static string findRoot(string dir)
@@ -36,10 +41,10 @@ namespace InsuranceBrowser.Tests
             return dir;
         }
 
-        private void start(string name, int port)
+        private void start(string name, int port, string arguments)
         {
             Assert.False(listening(port), "port " + port + " is taken: is a " + name + " running?");
-            var info = new ProcessStartInfo("mono", Path.Combine(Root, "stubs", name, "bin", "Debug", "net48", name + ".exe"))
+            var info = new ProcessStartInfo("mono", Path.Combine(Root, "stubs", name, "bin", "Debug", "net48", name + ".exe") + " " + arguments)
             {
                 UseShellExecute = false,
                 RedirectStandardOutput = true
@@ -105,6 +110,10 @@ namespace InsuranceBrowser.Tests
             {
                 process.Kill();
                 process.WaitForExit();
+            }
+            if (Directory.Exists(Store))
+            {
+                Directory.Delete(Store, true);
             }
         }
     }

@@ -17,17 +17,16 @@ using Xunit;
 namespace InsuranceBrowser.Tests
 {
     /// <summary>
-    /// The workbench as the program opens it, with the companion client and the platform server
-    /// started from stubs/ (their data is stubs/data.json: user 张三, customer code POF).
+    /// The workbench as the program opens it, with the stand-ins started from stubs/ (their data
+    /// is stubs/data.json: user 张三, customer code POF).
     /// </summary>
-    [Collection("stands")]
-    public class WorkbenchTests : IDisposable
+    public abstract class Workbench : IDisposable
     {
-        private readonly Stands stands;
-        private readonly MainForm mainForm;
-        private readonly InsuranceAppForm appForm;
+        protected readonly Stands stands;
+        protected readonly MainForm mainForm;
+        protected readonly InsuranceAppForm appForm;
 
-        public WorkbenchTests(Stands stands)
+        protected Workbench(Stands stands)
         {
             this.stands = stands;
             new DefaultConfig("zhangsan").Delete();
@@ -55,17 +54,17 @@ namespace InsuranceBrowser.Tests
             }
         }
 
-        private ChromiumWebBrowser portal
+        protected ChromiumWebBrowser portal
         {
             get { return Ui.Field<ChromiumWebBrowser>(appForm, "webBrowser"); }
         }
 
-        private static IEnumerable<Control> all(Control control)
+        protected static IEnumerable<Control> all(Control control)
         {
             return control.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(all(c)));
         }
 
-        private static LinkLabel link(Control browser, string href)
+        protected static LinkLabel link(Control browser, string href)
         {
             return all(browser).OfType<LinkLabel>().FirstOrDefault(l => (string)l.Tag == href);
         }
@@ -73,7 +72,7 @@ namespace InsuranceBrowser.Tests
         /// <summary>
         /// A click on a portal link; its call reaches the form through the browser's thread.
         /// </summary>
-        private List<string> clickPortal(string href, Func<bool> done, Func<Form, DialogResult> respond = null)
+        protected List<string> clickPortal(string href, Func<bool> done, Func<Form, DialogResult> respond = null)
         {
             return Ui.Answer(respond ?? (f => DialogResult.OK), () =>
             {
@@ -82,9 +81,19 @@ namespace InsuranceBrowser.Tests
             });
         }
 
-        private static string commandLine(Process process)
+        protected static string commandLine(Process process)
         {
             return File.ReadAllText("/proc/" + process.Id + "/cmdline").Replace('\0', ' ');
+        }
+
+    }
+
+    [Collection("stands")]
+    public class WorkbenchTests : Workbench
+    {
+        public WorkbenchTests(Stands stands)
+            : base(stands)
+        {
         }
 
         [Fact]
