@@ -14,15 +14,10 @@ namespace InsuranceBrowser.Tests
     /// </summary>
     public class InsuranceHelperTests
     {
-        private static string unique(string prefix)
-        {
-            return prefix + Guid.NewGuid().ToString("N").Substring(0, 8);
-        }
-
         [Fact]
         public void DefaultConfigKeepsEachDefaultPerCompanyChannelAndUrlUntilClearedOrDeleted()
         {
-            var manNo = unique("m");
+            var manNo = Ui.Unique("m");
             var config = new DefaultConfig(manNo);
             Assert.Null(config.GetDefaultOptionName("1"));
             config.SetDefaultOption("1", "newWindow");
@@ -40,7 +35,7 @@ namespace InsuranceBrowser.Tests
             Assert.Equal("u10", read.GetDefaultUrlId("10"));
             Assert.Equal("a1", read.GetDefaultAccountId("u10"));
             Assert.Null(read.GetDefaultUrlId("20"));
-            Assert.Null(new DefaultConfig(unique("m")).GetDefaultOptionName("1"));
+            Assert.Null(new DefaultConfig(Ui.Unique("m")).GetDefaultOptionName("1"));
 
             read.ClearDefaultChannel("1");
             read.ClearDefaultUrl("10");
@@ -60,7 +55,7 @@ namespace InsuranceBrowser.Tests
         [Fact]
         public void CacheDataHoldsFailedPagesPerUser()
         {
-            var manNo = unique("m");
+            var manNo = Ui.Unique("m");
             var cache = new CacheData(manNo);
             Assert.False(cache.CheckData());
             cache.Add(new CacheItem() { CompName = "人保", Html = "<p>1</p>", Json = "{}", IsGongbao = true });
@@ -69,7 +64,7 @@ namespace InsuranceBrowser.Tests
             Assert.True(read.CheckData());
             Assert.Equal("<p>1</p>", read.Items[0].Html);
             Assert.True(read.Items[0].IsGongbao);
-            Assert.False(new CacheData(unique("m")).CheckData());
+            Assert.False(new CacheData(Ui.Unique("m")).CheckData());
 
             read.Remove(read.Items[0]);
             Assert.False(new CacheData(manNo).CheckData());
@@ -78,7 +73,7 @@ namespace InsuranceBrowser.Tests
         [Fact]
         public void PolicyRecordsArePerCompanyAndAccount()
         {
-            var code = unique("c");
+            var code = Ui.Unique("c");
             Assert.Null(new PolicyRecordUtil(code, "u1").ReadFile());
             new PolicyRecordUtil(code, "u1").Save(new List<PolicyRecord>() { new PolicyRecord() { ID = "P10", Successful = true, DateTime = "2026-12-13 08:00:00" } });
 

@@ -18,11 +18,6 @@ namespace InsuranceBrowser.Tests
     /// </summary>
     public class MainFormTests
     {
-        private static string unique(string prefix)
-        {
-            return prefix + Guid.NewGuid().ToString("N").Substring(0, 8);
-        }
-
         [Fact]
         public void StartArgumentSetsTheCompanyAndBadInputShowsTheMessage()
         {
@@ -41,7 +36,7 @@ namespace InsuranceBrowser.Tests
         [Fact]
         public void PolicyRecordPanelShowsFailedAndTodaysRecordsThenAddsAndUpdates()
         {
-            MyApplication.CurInsCompInfo = new InsCompInfo() { ClientCode = unique("c"), AccountInfo = new AccountInfo() { UserName = "u1" } };
+            MyApplication.CurInsCompInfo = new InsCompInfo() { ClientCode = Ui.Unique("c"), AccountInfo = new AccountInfo() { UserName = "u1" } };
             var util = new PolicyRecordUtil(MyApplication.CurInsCompInfo.ClientCode, "u1");
             var yesterday = DateTime.Now.AddDays(-1).ToString("yyyy-MM-dd HH:mm:ss");
             var today = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
@@ -80,7 +75,7 @@ namespace InsuranceBrowser.Tests
         [Fact]
         public void RestoreConfigRemovesTheDefaultsOnlyWhenConfirmed()
         {
-            MyApplication.UserInfo = new ManInfo() { manNo = unique("m") };
+            MyApplication.UserInfo = new ManInfo() { manNo = Ui.Unique("m") };
             var config = new DefaultConfig(MyApplication.UserInfo.manNo);
             config.SetDefaultOption("7", "newTab");
             config.Save();
@@ -98,7 +93,7 @@ namespace InsuranceBrowser.Tests
         [Fact]
         public void BatchUploadButtonShowsExactlyWhileTheCacheHoldsPages()
         {
-            MyApplication.UserInfo = new ManInfo() { manNo = unique("m") };
+            MyApplication.UserInfo = new ManInfo() { manNo = Ui.Unique("m") };
             using (var form = new MainForm(new ZFormChild()))
             {
                 form.Show();
@@ -122,7 +117,7 @@ namespace InsuranceBrowser.Tests
         [Fact]
         public void SplitFillsTheToolbarAndLeavesRoomForTheBatchButton()
         {
-            MyApplication.UserInfo = new ManInfo() { manNo = unique("m") };
+            MyApplication.UserInfo = new ManInfo() { manNo = Ui.Unique("m") };
             using (var form = new MainForm(new ZFormChild()))
             {
                 form.Show();

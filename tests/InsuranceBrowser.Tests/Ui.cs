@@ -100,6 +100,14 @@ namespace InsuranceBrowser.Tests
             return field == null ? "" : (string)field.GetValue(form);
         }
 
+        /// <summary>
+        /// A name no other test uses (a user, a client code), so tests do not share files.
+        /// </summary>
+        public static string Unique(string prefix)
+        {
+            return prefix + Guid.NewGuid().ToString("N").Substring(0, 8);
+        }
+
         public static T Field<T>(object owner, string name)
         {
             return (T)owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(owner);

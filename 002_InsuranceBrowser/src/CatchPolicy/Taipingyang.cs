@@ -266,19 +266,34 @@ namespace InsuranceBrowser.CatchPolicy
         {
             policyNoList = new List<string>();
             policyTypeList = new Dictionary<string, string>();
+            JObject filter = new JObject
+            {
+                { "licenseNo", parentForm.CarNo ?? "" },
+                { "insuredName", parentForm.Customer ?? "" },
+                { "inputDate", parentForm.OperateTime ?? "" },
+            };
+            queryList("/ecar/policy/queryList", filter, item =>
+            {
+                string policyNo = (string)item["policyNo"] ?? "";
+                string typeNo = riskType((string)item["riskCode"]);
+                policyTypeList[policyNo] = typeNo;
+                addRow(policyNo, (string)item["licenseNo"], (string)item["insuredName"], typeNo, (string)item["inputDate"]);
+            });
+        }
+
+        /// <summary>
+        /// 按条件逐页查询列表 (保单或投保单), 每一项交给 onItem
+        /// </summary>
+        private void queryList(string path, JObject filter, Action<JToken> onItem)
+        {
             int pageNo = 1;
             int totalPages = 1;
             do
             {
-                JObject body = new JObject
-                {
-                    { "licenseNo", parentForm.CarNo ?? "" },
-                    { "insuredName", parentForm.Customer ?? "" },
-                    { "inputDate", parentForm.OperateTime ?? "" },
-                    { "pageNo", pageNo },
-                    { "pageSize", PageSize },
-                };
-                JObject jo = request(HttpMethod.Post, "/ecar/policy/queryList", body);
+                JObject body = new JObject(filter);
+                body["pageNo"] = pageNo;
+                body["pageSize"] = PageSize;
+                JObject jo = request(HttpMethod.Post, path, body);
                 if (!checkList(jo))
                 {
                     return;
@@ -303,10 +318,7 @@ namespace InsuranceBrowser.CatchPolicy
 
                 foreach (JToken item in data)
                 {
-                    string policyNo = (string)item["policyNo"] ?? "";
-                    string typeNo = riskType((string)item["riskCode"]);
-                    policyTypeList[policyNo] = typeNo;
-                    addRow(policyNo, (string)item["licenseNo"], (string)item["insuredName"], typeNo, (string)item["inputDate"]);
+                    onItem(item);
                 }
 
                 pageNo++;
@@ -402,54 +414,18 @@ namespace InsuranceBrowser.CatchPolicy
 
         private void queryApplyPolicyNo()
         {
-            int pageNo = 1;
-            int totalPages = 1;
-            do
+            JObject filter = new JObject { { "inputDate", parentForm.OperateTime ?? "" } };
+            queryList("/ecar/proposal/queryList", filter, item =>
             {
-                JObject body = new JObject
+                applyPolicyList.Add(new PolicyItem()
                 {
-                    { "inputDate", parentForm.OperateTime ?? "" },
-                    { "pageNo", pageNo },
-                    { "pageSize", PageSize },
-                };
-                JObject jo = request(HttpMethod.Post, "/ecar/proposal/queryList", body);
-                if (!checkList(jo))
-                {
-                    return;
-                }
-
-                JArray data = jo["data"] as JArray;
-                if (data == null || data.Count == 0)
-                {
-                    return;
-                }
-
-                if (pageNo == 1)
-                {
-                    int total = (int?)jo["total"] ?? data.Count;
-                    if (total > 150)
-                    {
-                        showMessage("当前保单数较多, 请耐心等待!");
-                    }
-
-                    totalPages = (int)Math.Ceiling((double)total / PageSize);
-                }
-
-                foreach (JToken item in data)
-                {
-                    applyPolicyList.Add(new PolicyItem()
-                    {
-                        AppPolicyNo = (string)item["proposalNo"] ?? "",
-                        CarNo = (string)item["licenseNo"],
-                        Customer = (string)item["insuredName"],
-                        InsuranceType = riskType((string)item["riskCode"]),
-                        OperationTime = (string)item["inputDate"],
-                    });
-                }
-
-                pageNo++;
-            }
-            while (pageNo <= totalPages);
+                    AppPolicyNo = (string)item["proposalNo"] ?? "",
+                    CarNo = (string)item["licenseNo"],
+                    Customer = (string)item["insuredName"],
+                    InsuranceType = riskType((string)item["riskCode"]),
+                    OperationTime = (string)item["inputDate"],
+                });
+            });
         }
 
         private CatchResultData queryApplyPolicyDetail(int id)
