@@ -26,6 +26,8 @@ sleep 3
 
 program=002_InsuranceBrowser/bin/Debug/net48
 export MONO_IOMAP=all MONO_CONFIG=$PWD/$program/winapi.config
+# The program's folder comes first on the PATH, as System32 on Windows: its rundll32.exe and explorer.exe stand-ins.
+export PATH=$PWD/$program:$PATH
 if [ "${1:-}" = "--launcher" ]; then
     mono $program/CppLauncher.exe "$2"
 else

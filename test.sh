@@ -16,6 +16,8 @@ find ${NUGET_PACKAGES:-$HOME/.nuget/packages}/xunit.runner.console/2.9.3/tools/n
 # The tests keep their files (defaults, caches, records) in a folder of their own.
 export XDG_CONFIG_HOME=$(mktemp -d)
 export MONO_IOMAP=all MONO_CONFIG=$PWD/$program/winapi.config
+# The program's folder comes first on the PATH, as System32 on Windows: its rundll32.exe and explorer.exe stand-ins.
+export PATH=$PWD/$program:$PATH
 log=$XDG_CONFIG_HOME/xunit.log
 xvfb-run -a -s "-screen 0 1280x1024x24" mono "$PWD/$tests/xunit.console.exe" "$PWD/$tests/InsuranceBrowser.Tests.dll" -noshadow 2>&1 | tee "$log"
 

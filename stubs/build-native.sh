@@ -1,6 +1,7 @@
 #!/usr/bin/env bash
 # Builds the native stand-ins into the program's folder (002_InsuranceBrowser/bin/Debug/net48/):
-# Proxifier (for the Proxifier proxy client) and libwinapi.so (for user32/shell32), and writes
+# Proxifier (for the Proxifier proxy client), rundll32.exe and explorer.exe (for Windows' programs of
+# those names, found on the PATH as System32 is on Windows) and libwinapi.so (for user32/shell32), and writes
 # winapi.config there: this machine's Mono config plus <dllmap>s sending user32.dll and shell32.dll
 # to libwinapi.so. Run it after `dotnet build`; start the program with MONO_CONFIG=<that file>.
 set -e
@@ -9,7 +10,9 @@ out=$repo/002_InsuranceBrowser/bin/Debug/net48
 mkdir -p "$out"
 
 gcc -O2 -Wall -o "$out/Proxifier" "$repo/stubs/Proxifier/proxifier.c"
-gcc -O2 -Wall -shared -fPIC -o "$out/libwinapi.so" "$repo/stubs/winapi/winapi.c"
+gcc -O2 -Wall -o "$out/rundll32.exe" "$repo/stubs/rundll32/rundll32.c"
+gcc -O2 -Wall -o "$out/explorer.exe" "$repo/stubs/explorer/explorer.c"
+gcc -O2 -Wall -shared -fPIC -pthread -o "$out/libwinapi.so" "$repo/stubs/winapi/winapi.c"
 
 # MONO_CONFIG replaces Mono's own config, so the generated one keeps all of it (gdiplus, libc...).
 monoconfig=/etc/mono/config
@@ -24,4 +27,4 @@ maps="	<dllmap dll=\"i:user32.dll\" target=\"$out/libwinapi.so\" os=\"!windows\"
     echo "</configuration>"
 } > "$out/winapi.config.tmp"
 mv "$out/winapi.config.tmp" "$out/winapi.config"
-echo "build-native.sh: $out/Proxifier, $out/libwinapi.so, $out/winapi.config"
+echo "build-native.sh: $out/Proxifier, $out/rundll32.exe, $out/explorer.exe, $out/libwinapi.so, $out/winapi.config"

@@ -1257,9 +1257,10 @@ namespace InsuranceBrowser {
                         DialogResult dr = MessageBox.Show(this, "是否导出错误数据?", "提示", MessageBoxButtons.YesNo);
                         if (dr == DialogResult.Yes) {
                             // Explorer is opened on the Apply folder, which holds only the reports
-                            // from this apply-policy upload path.
+                            // from this apply-policy upload path. Mono reads a backslash in the
+                            // arguments as an escape, so the folder goes with this system's separator.
                             string path = errorPath + "\\Apply\\";
-                            System.Diagnostics.Process.Start("explorer.exe", path);
+                            System.Diagnostics.Process.Start("explorer.exe", path.Replace('\\', Path.DirectorySeparatorChar));
                         }
                     }
                 }));

@@ -267,10 +267,12 @@ namespace InsuranceBrowser.Tests
             mainForm.AddTableForm(appForm);
             open(company, account);
             control<ZDateTimePicker>("tbDatetime").Text = "2026-03-16";
-            seen = run(() => Ui.Click(form, "btnSubmitApplyPolicy_Click"), f => DialogResult.No);
+            // Yes to 是否导出错误数据? opens the reports' folder in explorer.exe (its stand-in here).
+            seen = run(() => Ui.Click(form, "btnSubmitApplyPolicy_Click"));
             Assert.Contains("提示: 一共 2 张投保单, 上传成功: 0 张, 失败: 2 张", seen);
             Assert.Contains("提示: 是否导出错误数据?", seen);
             Assert.Equal(2, Directory.GetFiles(Path.Combine(Ui.Field<string>(form, "errorPath"), "Apply")).Length);
+            Assert.Equal("", control<Label>("lbApplySate").Text);
         }
 
         [Fact]

@@ -470,6 +470,16 @@ namespace InsuranceBrowser.Tests
         }
 
         [Fact]
+        public void InternetOptionsAndClearingTheCacheRunRundll32FromBothMenus()
+        {
+            // Each starts rundll32.exe (its stand-in here) without an exception.
+            Ui.Field<ToolStripMenuItem>(mainForm, "btnInternetOption").PerformClick();
+            menu("menubtnInternetOption").PerformClick();
+            Assert.Equal("提示: 确定清除缓存?", Ui.Answer(DialogResult.Yes, () => Ui.Field<ToolStripMenuItem>(mainForm, "btnClearHistory").PerformClick()).Single());
+            Assert.Equal("提示: 确定清除缓存?", Ui.Answer(DialogResult.Yes, () => menu("menubtnClearHistory").PerformClick()).Single());
+        }
+
+        [Fact]
         public void CatchCentreOpensAndTheCertificateReaderGivesTheFrameNumber()
         {
             clickPortal("javascript:ClientObject.StartCatchPolicy()", () => mainForm.SelectedChild is CatchPolicyForm);
