@@ -153,7 +153,7 @@ namespace InsuranceBrowser.CatchPolicy
             string html = readPage(httpClient.PostAsync(baseUrl + "/hhcar/j_security_check", content).Result);
             if (isLoginPage(html))
             {
-                string message = getErrorMessage(html);
+                string message = getElementText(html, "errorMsg");
                 parentForm.Invoke(new Action(() =>
                 {
                     MessageBox.Show(parentForm, string.IsNullOrEmpty(message) ? "登录失败" : message, "提示");
@@ -200,13 +200,13 @@ namespace InsuranceBrowser.CatchPolicy
         }
 
         /// <summary>
-        /// 页面中 id="errorMsg" 的提示文字, 没有时为 ""
+        /// 页面中该 id 元素的文字 (如 "errorMsg" 提示, "riskName" 险种), 没有时为 ""
         /// </summary>
-        private static string getErrorMessage(string html)
+        private static string getElementText(string html, string id)
         {
             HtmlAgilityPack.HtmlDocument doc = new HtmlAgilityPack.HtmlDocument();
             doc.LoadHtml(html);
-            var node = doc.GetElementbyId("errorMsg");
+            var node = doc.GetElementbyId(id);
             return node == null ? "" : HtmlEntity.DeEntitize(node.InnerText).Trim();
         }
 
@@ -270,7 +270,7 @@ namespace InsuranceBrowser.CatchPolicy
                 throw new Exception("华海系统登录已失效, 重新登录失败");
             }
 
-            string error = getErrorMessage(html);
+            string error = getElementText(html, "errorMsg");
             if (!string.IsNullOrEmpty(error))
             {
                 throw new Exception(error);
@@ -427,7 +427,7 @@ namespace InsuranceBrowser.CatchPolicy
             result["kinds"] = getDetailPage("/hhcar/policy/kinds.do" + query);
             result["fee"] = getDetailPage("/hhcar/policy/fee.do" + query);
 
-            string typeNo = riskType(getRiskName(view));
+            string typeNo = riskType(getElementText(view, "riskName"));
             if (typeNo == "-1" && policyTypeList.ContainsKey(policyNo))
             {
                 typeNo = policyTypeList[policyNo];
@@ -448,24 +448,13 @@ namespace InsuranceBrowser.CatchPolicy
             result["proposalNo"] = item.AppPolicyNo;
             result["view"] = view;
 
-            string typeNo = riskType(getRiskName(view));
+            string typeNo = riskType(getElementText(view, "riskName"));
             CatchResultData resultData = new CatchResultData();
             resultData.WebData = result.ToString(Formatting.None);
             resultData.Html = view;
             resultData.InsuranceType = typeNo == "-1" ? item.InsuranceType : typeNo;
             resultData.Remarks = item.AppPolicyNo;
             return resultData;
-        }
-
-        /// <summary>
-        /// 页面中 id="riskName" 的险种文字
-        /// </summary>
-        private static string getRiskName(string html)
-        {
-            HtmlAgilityPack.HtmlDocument doc = new HtmlAgilityPack.HtmlDocument();
-            doc.LoadHtml(html);
-            var node = doc.GetElementbyId("riskName");
-            return node == null ? "" : HtmlEntity.DeEntitize(node.InnerText).Trim();
         }
 
         #endregion
