@@ -1,8 +1,8 @@
 /* Stand-in for the user32.dll / shell32.dll functions that InsuranceHelper.WindowsApi imports
  * (ShowWindow, SendMessage, ShellExecute). Each call prints one line to stderr and returns what
- * Windows returns on success; nothing is shown or delivered, and ShellExecute starts the named
- * program with its parameters, as Windows does. Mono is pointed here by the <dllmap> entries of
- * winapi.config (see stubs/build-native.sh). */
+ * Windows returns; nothing is shown or delivered, and ShellExecute starts the named program with
+ * its parameters, as Windows does (2, file not found, when it cannot). Mono is pointed here by
+ * the <dllmap> entries of winapi.config (see stubs/build-native.sh). */
 #define _GNU_SOURCE
 #include <pthread.h>
 #include <spawn.h>
