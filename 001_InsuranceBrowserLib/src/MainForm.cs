@@ -733,7 +733,7 @@ namespace InsuranceBrowserLib
             var ctrl = (Control)obj;
 
             // The menu opens 30 px left of the control and 1 px below its bottom edge.
-            contextMenuStrip.Show(ctrl, -30, ctrl.Bottom + 1);
+            contextMenuStrip.Show(ctrl, -30, ctrl.Height + 1);
         }
 
         private void contextMenuStrip_Opening(object sender, CancelEventArgs e)
@@ -856,7 +856,7 @@ namespace InsuranceBrowserLib
         List<PolicyRecord> PolicyRecordList;
         /// <summary>
         /// Loads saved records for this client code and user name. Failed records are always shown.
-        /// Successful ones are shown only when their day of year matches today's.
+        /// Successful ones are shown only when they are from today.
         /// </summary>
         public void InitPolicyRecord()
         {
@@ -872,7 +872,7 @@ namespace InsuranceBrowserLib
                 if (policy.Successful)
                 {
                     var stamp = Convert.ToDateTime(policy.DateTime);
-                    if (stamp.DayOfYear != DateTime.Now.DayOfYear)
+                    if (stamp.Date != DateTime.Now.Date)
                         continue;
                 }
 

@@ -56,6 +56,7 @@ namespace InsuranceBrowser.Tests
 
                 // A new record, identified by the apply number when there is no policy number.
                 form.AddRecord("A9", "", "Y1", "0", false);
+                Assert.Contains(util.ReadFile(), r => r.ID == "A90");
                 // The failed one succeeds; the final one does not change.
                 form.AddRecord("", "P1", "Y2", "0", true);
                 form.AddRecord("", "P3", "Y3", "1", false);
