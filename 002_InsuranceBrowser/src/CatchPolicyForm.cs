@@ -294,11 +294,14 @@ namespace InsuranceBrowser {
             table.TableModel = new TableModel();
             table.HeaderRenderer = new XPHeaderRenderer();
             Thread thread = new Thread(delegate() {
-                // Query failures are swallowed. The table is resized and the overlay hidden either
-                // way, so the form never stays locked.
+                // A query failure is shown. The table is resized and the overlay hidden either way,
+                // so the form never stays locked.
                 try {
                     catchPolicy.QueryPolicyList();
-                } catch (Exception) {
+                } catch (Exception ex) {
+                    this.Invoke(new Action(() => {
+                        MessageBox.Show(this, "查询保单列表异常: " + ex.Message, "提示");
+                    }));
                 }
                 tableSiseChange();
                 HideLayer();
@@ -578,18 +581,20 @@ namespace InsuranceBrowser {
             }
             lbState.Text = "正在获取数据";
             CatchResultData data = null;
+            string policyNo = tbPolicy.Text.Trim();
             ShowLayer();
-            // data is declared outside the thread, but only this thread reads and writes it.
+            // data is declared outside the thread, but only this thread reads and writes it. The
+            // policy number is read here, since controls belong to the UI thread.
             Thread thread = new Thread(delegate() {
                 string err = "";
                 try {
-                    data = catchPolicy.QueryPolicyDetailByNo(tbPolicy.Text.Trim());
+                    data = catchPolicy.QueryPolicyDetailByNo(policyNo);
                 } catch (Exception ex) {
                     err = ex.Message;
                 }
                 if (data == null) {
-                    lbState.Text = "";
                     this.BeginInvoke(new Action(delegate() {
+                        lbState.Text = "";
                         MessageBox.Show(this, "获取数据为空:" + err, "提示");
                     }));
                     HideLayer();
@@ -597,7 +602,9 @@ namespace InsuranceBrowser {
                 }
                 extinfo.insuranceType = data.InsuranceType;
                 String json = JsonConvert.SerializeObject(extinfo);
-                lbState.Text = "正在上传数据";
+                this.Invoke(new Action(delegate() {
+                    lbState.Text = "正在上传数据";
+                }));
                 commonResponse rsp = null;
                 try {
                     rsp = Service.save(data.WebData, data.Html, json);
@@ -608,7 +615,9 @@ namespace InsuranceBrowser {
                         err = "上传异常: " + ex.Message;
                     }
                 }
-                lbState.Visible = false;
+                this.Invoke(new Action(delegate() {
+                    lbState.Visible = false;
+                }));
                 string msg1 = err;
                 if (rsp != null) {
                     if (rsp.reposecode == 1) {
@@ -628,12 +637,14 @@ namespace InsuranceBrowser {
                         "====================DATA===================\r\n" + data.WebData +
                         "\r\n\r\n\r\n\r\n\r\n\r\n" +
                         "====================BaoDanInfoExt===================\r\n" + json;
-                MsgBox fm = new MsgBox();
-                fm.Msg = msg1;
-                fm.Remark = insCompInfo.CompName;
-                // This dialog is shown from the worker thread and blocks it until the user closes
-                // the dialog. HideLayer runs only after that.
-                fm.ShowDialog(this);
+                // The dialog is shown on the UI thread, and this worker waits until the user closes
+                // it. HideLayer runs only after that.
+                this.Invoke(new Action(delegate() {
+                    MsgBox fm = new MsgBox();
+                    fm.Msg = msg1;
+                    fm.Remark = insCompInfo.CompName;
+                    fm.ShowDialog(this);
+                }));
                 HideLayer();
             });
             thread.IsBackground = true;
@@ -937,7 +948,7 @@ namespace InsuranceBrowser {
             }
             IWorkbook workbook = null;
             using (FileStream file = new FileStream(path, System.IO.FileMode.Open, System.IO.FileAccess.Read, FileShare.ReadWrite)) {
-                if (Path.GetExtension(path) == ".xlsx") {
+                if (Path.GetExtension(path).ToLower() != ".xls") {
                     workbook = new XSSFWorkbook(file);
                 } else {
                     workbook = new HSSFWorkbook(file);

@@ -60,6 +60,10 @@ namespace InsuranceBrowser
         /// 服务器配置
         /// </summary>
         private Customize customizeInfo;
+        /// <summary>
+        /// 打开方式的菜单项已挂上选中事件 (菜单每次打开不再重复挂)
+        /// </summary>
+        private bool defaultOpenHandlersAdded;
         
         /// <summary>
         /// 构造函数
@@ -474,6 +478,7 @@ namespace InsuranceBrowser
                     dlg.ShowDialog(this.Parent);
                     if (dlg.DialogResult != System.Windows.Forms.DialogResult.OK)
                     {
+                        dlg.Dispose();
                         return null;
                     }
                     channel = channels[dlg.Index];
@@ -482,6 +487,7 @@ namespace InsuranceBrowser
                         defaultConfig.SetDefaultChannel(CompId.ToString(), channel.channelId.ToString());
                         defaultConfig.Save();
                     }
+                    dlg.Dispose();
                 }
             }
             else
@@ -545,6 +551,7 @@ namespace InsuranceBrowser
                     urlSelect.ShowDialog(this.Parent);
                     if (urlSelect.DialogResult != System.Windows.Forms.DialogResult.OK)
                     {
+                        urlSelect.Dispose();
                         return null;
                     }
                     index = urlSelect.Index;
@@ -674,7 +681,7 @@ namespace InsuranceBrowser
                     if (details == null || details.Length == 0)
                     {
                         MessageBox.Show("未配置保险公司网址, 请到保险应用服务平台/基础信息设置/保险公司管理, 选中该保险公司-->点击修改-->添加网址", "提示");
-                        return;
+                        continue;
                     }
                     var urlGroup = (from x in details
                                     group x by new { x.id, x.urlName, x.compUrls, x.clientCode, x.proxyIp, x.port } into g
@@ -703,8 +710,8 @@ namespace InsuranceBrowser
                                         item.Checked = false;
                                     }
                                 }
+                                defaultConfig.SetDefaultUrl(channel.channelId.ToString(), url.key.id);
                             }
-                            defaultConfig.SetDefaultUrl(channel.channelId.ToString(), url.key.id);
                         };
 
                         urlItem.DropDownItems.Add("选择默认密码:").Enabled = false;
@@ -737,8 +744,8 @@ namespace InsuranceBrowser
                                             item.Checked = false;
                                         }
                                     }
+                                    defaultConfig.SetDefaultAccount(url.key.id, user.key.accId);
                                 }
-                                defaultConfig.SetDefaultAccount(url.key.id, user.key.accId);
                             };
                         }
                         urlItem.DropDownItems.Add("清除默认密码", Properties.Resources.close).Click += (a, b) =>
@@ -777,6 +784,10 @@ namespace InsuranceBrowser
                 {
                     item.Checked = false;
                 }
+                if (defaultOpenHandlersAdded)
+                {
+                    continue;
+                }
                 item.CheckedChanged += (a, b) =>
                 {
                     if (item.Checked)
@@ -792,6 +803,7 @@ namespace InsuranceBrowser
                     }
                 };
             }
+            defaultOpenHandlersAdded = true;
         }
 
         private void menuNewWindow_Click(object sender, EventArgs e)
@@ -859,6 +871,8 @@ namespace InsuranceBrowser
         {
             BrowserSelect dlg = new BrowserSelect();
             dlg.ShowDialog(this.Parent);
+            string browser = dlg.Result;
+            dlg.Dispose();
             if (dlg.DialogResult != System.Windows.Forms.DialogResult.OK)
             {
                 return;
@@ -873,7 +887,7 @@ namespace InsuranceBrowser
             {
                 return;
             }
-            Process.Start(dlg.Result, info.CompUrl);
+            Process.Start(browser, info.CompUrl);
         }
 
         private string getTimeStamp()

@@ -121,6 +121,10 @@ namespace InsuranceBrowser.Tests
         {
             var detail = MyApplication.CompAndChannelResponse.Single(c => c.compName == company).channelList.SelectMany(c => c.detail).First(d => d.accountName == account);
             var password = detail.password;
+            open(company, account);
+            Assert.True(Ui.Field<ICatchPolicy>(form, "catchPolicy").Login());
+            mainForm.AddTableForm(appForm);
+
             detail.password = "wrong";
             Assert.Contains(open(company, account), t => t.Contains("用户名或密码错误"));
             mainForm.AddTableForm(appForm);
@@ -180,7 +184,16 @@ namespace InsuranceBrowser.Tests
             query(plate, "");
             control<ZTextBoxEx>("tbPolicy").Text = rows[1].Cells[2].Text;
             Assert.Contains(run(() => Ui.Click(form, "btSubmit_Click")), t => t.StartsWith("上传成功"));
-            Assert.Contains(rows[1].Cells[2].Text, uploads.Last().ToString());
+            var number = rows[1].Cells[2].Text;
+            Assert.Contains(number, uploads.Last().ToString());
+
+            // The platform cannot be reached: the report window belongs to the catch centre.
+            MyApplication.CustomizeInfo.ServerUrl = "http://localhost:9/ws";
+            mainForm.AddTableForm(appForm);
+            open(company, account);
+            control<ZTextBoxEx>("tbPolicy").Text = number;
+            Assert.Contains(run(() => Ui.Click(form, "btSubmit_Click")), t => t.Contains(": 上传异常"));
+            Assert.False(control<Label>("lbState").Visible);
         }
 
         [Theory]

@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Security;
 using System.Security.Cryptography;
 using System.Text;
 using System.Windows.Forms;
@@ -134,6 +136,22 @@ namespace InsuranceBrowser.Tests
             Assert.Null(Ui.Field<ICatchPolicy>(form, "catchPolicy"));
         }
 
+        [Fact]
+        public void StrategiesLeaveTls12OnAndRefuseCertificateErrorsOfTheInsurersHost()
+        {
+            var form = openCatchCentre();
+            var cbCompany = Ui.Field<ZComboBox>(form, "cbCompany");
+            var request = WebRequest.Create(Closed.Replace("http:", "https:"));
+            foreach (var company in new[] { "人保", "华海", "太平洋" })
+            {
+                cbCompany.SelectedIndex = cbCompany.Items.IndexOf(company);
+                Ui.PumpUntil(() => !loading(form));
+                Assert.True(ServicePointManager.SecurityProtocol.HasFlag(SecurityProtocolType.Tls12), company);
+                Assert.False(ServicePointManager.ServerCertificateValidationCallback(request, null, null, SslPolicyErrors.RemoteCertificateNameMismatch), company);
+            }
+            Ui.Settle();
+        }
+
         private static string workbook(IWorkbook book, string extension)
         {
             var sheet = book.CreateSheet("保单");
@@ -172,7 +190,8 @@ namespace InsuranceBrowser.Tests
         {
             var form = openWith("人保");
             var table = Ui.Field<Table>(form, "table");
-            foreach (var path in new[] { workbook(new XSSFWorkbook(), ".xlsx"), workbook(new HSSFWorkbook(), ".xls") })
+            // The file dialog's filter (*.xls*) also lets upper-case and macro-enabled workbooks through.
+            foreach (var path in new[] { workbook(new XSSFWorkbook(), ".xlsx"), workbook(new HSSFWorkbook(), ".xls"), workbook(new XSSFWorkbook(), ".XLSX"), workbook(new XSSFWorkbook(), ".xlsm") })
             {
                 import(form, path);
                 Assert.Equal(new[] { "PDAA2026000001", "PDZA2026000002" }, table.TableModel.Rows.Cast<Row>().Select(r => r.Cells[2].Text));

@@ -48,7 +48,6 @@ namespace InsuranceBrowser.CatchPolicy
     /// </summary>
     public class Huahai : ICatchPolicy
     {
-        private string host = "";
         private string baseUrl = "";
         private InsCompInfo insCompInfo;
         private CatchPolicyForm parentForm;
@@ -79,7 +78,6 @@ namespace InsuranceBrowser.CatchPolicy
                 }
 
                 Uri uri = new Uri(url);
-                host = uri.Host;
                 baseUrl = uri.GetLeftPart(UriPartial.Authority);
                 initHttpClient();
             }
@@ -492,15 +490,7 @@ namespace InsuranceBrowser.CatchPolicy
 
         private bool CheckValidationResult(object sender, X509Certificate certificate, X509Chain chain, SslPolicyErrors errors)
         {
-            if (errors == SslPolicyErrors.None)
-            {
-                return true;
-            }
-
-            // 仅信任保险公司系统所在主机
-            var request = sender as HttpWebRequest;
-            return request != null && !string.IsNullOrEmpty(host)
-                && string.Equals(request.RequestUri.Host, host, StringComparison.OrdinalIgnoreCase);
+            return errors == SslPolicyErrors.None;
         }
 
         #endregion

@@ -117,7 +117,7 @@ namespace InsuranceBrowser.CatchPolicy
         {
             WebHelper.Navigate(Application.StartupPath + "\\files\\pinganUM\\pinganUM.html");
             initHttpClient();
-            ServicePointManager.SecurityProtocol = System.Net.SecurityProtocolType.Tls;
+            ServicePointManager.SecurityProtocol = System.Net.SecurityProtocolType.Tls | System.Net.SecurityProtocolType.Tls11 | System.Net.SecurityProtocolType.Tls12;
             System.Net.ServicePointManager.ServerCertificateValidationCallback = new System.Net.Security.RemoteCertificateValidationCallback(CheckValidationResult);
         }
 
@@ -154,9 +154,9 @@ namespace InsuranceBrowser.CatchPolicy
 
             var dic = new Dictionary<string, string>{{"appId", getAppId()},
                                                     {"clientCallBack", ""},
-                                                    {"code",  imageCode.Result},
+                                                    {"code",  imageCode == null ? "" : imageCode.Result},
                                                     {"password",  password},
-                                                    {"randCodeId", imageCode.imageKey},
+                                                    {"randCodeId", imageCode == null ? "" : imageCode.imageKey},
                                                     {"type",  ""},
                                                     {"username",  insCompInfo.AccountInfo.UserName}};
             FormUrlEncodedContent httpContent = new FormUrlEncodedContent(dic);
@@ -170,10 +170,7 @@ namespace InsuranceBrowser.CatchPolicy
                     MessageBox.Show(parentForm, "登录失败: 账户或密码错误");
                     break;
                 case CodeError:
-                    if (getValidateCode())
-                    {
-                        status = login();
-                    }
+                    status = login();
                     break;
                 case Success:
                     string ssoLogin = postResult["content"].ToString();
@@ -291,15 +288,13 @@ namespace InsuranceBrowser.CatchPolicy
                     }
                 }
             }
-            parentForm.cbRole.Items.AddRange(new ComboxItem[] { 
-                new ComboxItem("录单人", "inputById"), 
-                new ComboxItem("代理人", "agentCode"), 
-                new ComboxItem("合作网点", "partnerWorknetCode"),
-                new ComboxItem("车商", "dealerCodes"),
-            });
+            parentForm.cbRole.Items.AddRange(itemList.Select(role => new ComboxItem(role.Value, role.Key)).ToArray());
             parentForm.cbRole.SelectedIndexChanged -= CbRole_SelectedIndexChanged;
             parentForm.cbRole.SelectedIndexChanged += CbRole_SelectedIndexChanged;
-            parentForm.cbRole.SelectedIndex = 0;
+            if (parentForm.cbRole.Items.Count > 0)
+            {
+                parentForm.cbRole.SelectedIndex = 0;
+            }
         }
         /// <summary>
         /// 角色选项变化时更新内存中当前角色

@@ -97,7 +97,7 @@ namespace InsuranceBrowser.CatchPolicy
 
         public Renbao()
         {
-            ServicePointManager.SecurityProtocol = SecurityProtocolType.Ssl3 | SecurityProtocolType.Tls;
+            ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
             ServicePointManager.ServerCertificateValidationCallback = new RemoteCertificateValidationCallback(CheckValidationResult);
         }
 
@@ -224,7 +224,7 @@ namespace InsuranceBrowser.CatchPolicy
             policyNoList = new List<string>();
             query(1);
         }
-        private void query(int page = 1)
+        private void query(int page = 1, bool relogin = true)
         {
             var contentPara = "queryMenuFlag=2&prpCpolicyVo.proposalNo=&riskCode=DAA&maxPrintNo=&NEWVISASWITCH=0&isDirectFee=&searchConditionSwitch=0&queryinterval=01&electronicPolicyFlag=1" +
                 "&prpCpolicyVo.vinNo=&prpCpolicyVo.insuredCode=&prpCpolicyVo.contractNo=&prpCpolicyVo.startDate=&prpCpolicyVo.startDate2=&prpCpolicyVo.dmFlag=all&prpCpolicyVo.visaNo=&prpCpolicyVo.printFlag=&prpCpolicyVo.brandName=" +
@@ -236,8 +236,8 @@ namespace InsuranceBrowser.CatchPolicy
             string html = httpClient.PostAsync(url, content).Result.Content.ReadAsStringAsync().Result;
             if (html.Contains("username") && html.Contains("password"))
             {
-                if (login()){
-                    query(page);
+                if (relogin && login()){
+                    query(page, false);
                 }
                 return;
             }
@@ -454,15 +454,7 @@ namespace InsuranceBrowser.CatchPolicy
 
         private bool CheckValidationResult(object sender, X509Certificate certificate, X509Chain chain, System.Net.Security.SslPolicyErrors errors)
         {
-            if (errors == SslPolicyErrors.None)
-            {
-                return true;
-            }
-
-            // 仅信任保险公司系统所在主机
-            var request = sender as HttpWebRequest;
-            return request != null && !string.IsNullOrEmpty(host)
-                && string.Equals(request.RequestUri.Host, host, StringComparison.OrdinalIgnoreCase);
+            return errors == SslPolicyErrors.None;
         }
 
         private CatchResultData queryApplyPolicyDetail(int id)
@@ -479,19 +471,19 @@ namespace InsuranceBrowser.CatchPolicy
 
         private string queryApplyPolicyDetail(string applyPolicyNo)
         {
-            string url = "http://" + host + ":8000/prpall/business/showCitemCar.do?systemCode=&editType=SHOW_PROPOSAL&bizType=PROPOSAL&riskCode=DAA&minusFlag=&contractNo=&comCode=51010907&originQuery=&proposalNo=&bizNo=" + applyPolicyNo;
+            string url = "http://" + host + ":8000/prpall/business/showCitemCar.do?systemCode=&editType=SHOW_PROPOSAL&bizType=PROPOSAL&riskCode=DAA&minusFlag=&contractNo=&comCode=" + comCode + "&originQuery=&proposalNo=&bizNo=" + applyPolicyNo;
             string result = httpClient.GetAsync(url).Result.Content.ReadAsStringAsync().Result;
             return result;
         }
 
         private string getApplyCarMan(string applyPolicyNo)
         {
-            string url = "http://" + host + ":8000/prpall/business/showCinsured.do?systemCode=&editType=SHOW_PROPOSAL&bizType=PROPOSAL&riskCode=DAA&minusFlag=&contractNo=&comCode=51010907&originQuery=&proposalNo=&rnd932=&bizNo=" + applyPolicyNo;
+            string url = "http://" + host + ":8000/prpall/business/showCinsured.do?systemCode=&editType=SHOW_PROPOSAL&bizType=PROPOSAL&riskCode=DAA&minusFlag=&contractNo=&comCode=" + comCode + "&originQuery=&proposalNo=&rnd932=&bizNo=" + applyPolicyNo;
             string result = httpClient.GetAsync(url).Result.Content.ReadAsStringAsync().Result;
             return result;
         }
 
-        private void queryApplyPolicyNo(int page = 1, int totalPages = 1)
+        private void queryApplyPolicyNo(int page = 1, int totalPages = 1, bool relogin = true)
         {
             var contentPara = "comCode=&riskCode=DAA&prpCproposalVo.checkFlag=&prpCproposalVo.underWriteFlag=&prpCproposalVo.strStartDate=&prpCproposalVo.othFlag=" +
                 "&prpCproposalVo.checkUpCode=&prpCproposalVo.operatorCode1=&prpCproposalVo.businessNature=&noNcheckFlag=0&jfcdURL=&prpallURL=&bizNoZ=&pageNo_=1&pageSize_=10" +
@@ -509,9 +501,9 @@ namespace InsuranceBrowser.CatchPolicy
             string html = httpClient.PostAsync(url, content).Result.Content.ReadAsStringAsync().Result;
             if (html.Contains("username") && html.Contains("password"))
             {
-                if (login())
+                if (relogin && login())
                 {
-                    queryApplyPolicyNo(page, totalPages);
+                    queryApplyPolicyNo(page, totalPages, false);
                 }
 
                 return;
@@ -570,8 +562,7 @@ namespace InsuranceBrowser.CatchPolicy
 
         bool ICatchPolicy.Login()
         {
-            login();
-            return false;
+            return login();
         }
 
         CatchResultData ICatchPolicy.QueryPolicyDetail(int id)

@@ -45,7 +45,6 @@ namespace InsuranceBrowser.CatchPolicy
     {
         private const int SuccessCode = 0;
         private const int NotLoginCode = 401;
-        private string host = "";
         private string apiUrl = "";
         private string token = "";
         private InsCompInfo insCompInfo;
@@ -77,7 +76,6 @@ namespace InsuranceBrowser.CatchPolicy
                 }
 
                 Uri uri = new Uri(url);
-                host = uri.Host;
                 apiUrl = uri.GetLeftPart(UriPartial.Authority) + "/tpcar/api";
                 initHttpClient();
             }
@@ -455,15 +453,7 @@ namespace InsuranceBrowser.CatchPolicy
 
         private bool CheckValidationResult(object sender, X509Certificate certificate, X509Chain chain, SslPolicyErrors errors)
         {
-            if (errors == SslPolicyErrors.None)
-            {
-                return true;
-            }
-
-            // 仅信任保险公司系统所在主机
-            var request = sender as HttpWebRequest;
-            return request != null && !string.IsNullOrEmpty(host)
-                && string.Equals(request.RequestUri.Host, host, StringComparison.OrdinalIgnoreCase);
+            return errors == SslPolicyErrors.None;
         }
 
         #endregion
